@@ -1,0 +1,11 @@
+namespace melneto.Models.Request;
+
+public partial class VariationFamilyValueRequest
+{
+
+    public long PvfvPId { get; set; }
+
+    public long PvfvVfId { get; set; }
+
+    public long PvfvVfvId { get; set; }
+}
