@@ -1,8 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using melneto.Code;
-using melneto.Code.ProductCode;
-using melneto.Lib;
 using melneto.Models;
 using melneto.Models.Request;
 using System.Collections.Generic;

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using melneto.Exceptions;
-using melneto.Extensions;
 using melneto.Models;
 using melneto.Models.Request;
+using melneto.Models.Response;
 
 namespace melneto.Controllers
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using melneto.Models;
+using melneto.Models.Response;
 
 namespace melneto.Controllers
 {

@@ -1,0 +1,8 @@
+namespace melneto.Controllers.RequestData.Login;
+
+public class LoginRequest
+{
+    public string email { get; set; }
+
+    public string password { get; set; }
+}

@@ -1,0 +1,11 @@
+namespace melneto.Models.Response;
+
+public class Error<T>
+{
+    public Error(T message)
+    {
+        Message = message;
+    }
+
+    public T Message { get; set; }
+}
