@@ -57,4 +57,45 @@ public abstract class ApiTest : IClassFixture<WebApplicationFactory<Program>>
             return user.UId;
         });
     }
+
+    protected async Task<long> NewType(string name)
+    {
+        await Send(HttpMethod.Post, "type/add", new { dtName = name, dtR = 1, dtG = 2, dtB = 3, dtA = 4 });
+        return Db(db => db.DefectsTypes.Single(t => t.DtName == name).DtId);
+    }
+
+    protected async Task<long> NewSize(string name)
+    {
+        await Send(HttpMethod.Post, "size/add", new { dsName = name, dsPx = 1.5 });
+        return Db(db => db.DefectsSizes.Single(s => s.DsName == name).DsId);
+    }
+
+    protected async Task<long> NewFamily(string name, params string[] values)
+    {
+        await Send(HttpMethod.Post, "family/add", new { vfName = name, vfvValue = values });
+        return Db(db => db.VariationFamilies.Single(f => f.VfName == name).VfId);
+    }
+
+    /// <summary>A new model records user 1 as its owner, so an account is registered first.</summary>
+    protected async Task<long> NewModel(string name)
+    {
+        await ActiveUser(Unique("owner") + "@example.com", "pw");
+        await Client.PostAsync("api/model/add", new MultipartFormDataContent { { new StringContent(name), "MpName" } });
+        return Db(db => db.Models.Single(m => m.MpName == name).MpId);
+    }
+
+    protected async Task<long> NewProduct(string serial, long model)
+    {
+        var (_, body) = await Send(HttpMethod.Post, "product/add", new { pSerialNumber = serial, pCreationDate = new DateTime(2026, 1, 2), pMpId = model });
+        return Json(body).GetProperty("data")[0].GetProperty("productId").GetInt64();
+    }
+
+    /// <summary>Defects are written by the inspection side: no endpoint records one.</summary>
+    protected long NewDefect(long product, long type, long size, DateTime date) => Db(db =>
+    {
+        var defect = new Defect { DPId = product, DDtId = type, DDsId = size, DInspectionDate = date, DUId = db.Users.First().UId };
+        db.Defects.Add(defect);
+        db.SaveChanges();
+        return defect.DId;
+    });
 }
