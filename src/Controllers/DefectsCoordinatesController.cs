@@ -52,12 +52,11 @@ namespace melneto.Controllers
             {
                 var defectCoordinate = new List<DefectsCoordinate>();
                 var defectCoordinateByDcId = _context.DefectsCoordinates.Where(dc => dc.DcId == DcId).FirstOrDefault();
-                var temp = _context.DefectsCoordinates.ToList();
-                if (temp is null)
+                if (defectCoordinateByDcId is null)
                 {
                     return NotFound("The Defects Coordinate has not been found.");
                 }
-                return Ok(temp);
+                return Ok(defectCoordinateByDcId);
             }
             catch (Exception e)
             {

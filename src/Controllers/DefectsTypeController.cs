@@ -96,6 +96,7 @@ namespace melneto.Controllers
             {
                 return StatusCode(400, new { exception = e });
             }
+            defectsTypes = _context.DefectsTypes.ToList();
             return Ok(defectsTypes);
         }
 

@@ -66,7 +66,7 @@ namespace melneto.Controllers
               
 				var g = _context.VariationFamiliesValues.ToList();        
 		      try {
-                  if (_context.VariationFamiliesValues.Any(pvf => pvf.VfvValue == VfvValue))
+                  if (!_context.VariationFamiliesValues.Any(pvf => pvf.VfvValue == VfvValue))
                   {
                      
 	                  if(_context.VariationFamiliesValues.Any(pvf => pvf.VfvVfId == vfvVId)){ 
@@ -87,7 +87,7 @@ namespace melneto.Controllers
               }
               catch (Exception)
                  {   return Ok(g); }
-                 return Ok(g);
+                 return Ok(_context.VariationFamiliesValues.ToList());
 			}
 			catch (Exception ex)
 			{
@@ -116,7 +116,7 @@ namespace melneto.Controllers
 
 
                   var g = var.OrderBy(v => v.VfvVfId).ToList();
-                  return StatusCode(StatusCodes.Status400BadRequest, new Response<List<VariationFamiliesValue>>(g));
+                  return StatusCode(StatusCodes.Status200OK, new Response<List<VariationFamiliesValue>>(g));
                
             }
 			catch (Exception ex)

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
 
@@ -144,7 +145,7 @@ public class CatalogueTests : ApiTest
     }
 
     [Fact]
-    public async Task FamilyValues_ListAndReadById()
+    public async Task FamilyValues_ListReadAddOncePerTextAndDelete()
     {
         var value = Unique("value");
         var family = await NewFamily(Unique("family"), value);
@@ -154,5 +155,15 @@ public class CatalogueTests : ApiTest
         var (_, read) = await Send(HttpMethod.Get, $"family-value/getByVfvId/{id}");
         Assert.Equal(value, Json(read).GetProperty("data").GetProperty("vfvValue").GetString());
         Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Get, "family-value/getByVfvId/0")).Status);
+
+        var added = Unique("value");
+        Assert.Contains(added, (await Send(HttpMethod.Post, "family-value/add", new { vfvValue = added, vfvVfId = family })).Body);
+        await Send(HttpMethod.Post, "family-value/add", new { vfvValue = added, vfvVfId = family });
+        Assert.Equal(1, Db(db => db.VariationFamiliesValues.Count(v => v.VfvValue == added)));
+
+        var request = new HttpRequestMessage(HttpMethod.Delete, $"api/family-value/delete/{id}") { Content = JsonContent.Create(new { vfvId = id }) };
+        var deleted = await Client.SendAsync(request);
+        Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
+        Assert.DoesNotContain(value, await deleted.Content.ReadAsStringAsync());
     }
 }

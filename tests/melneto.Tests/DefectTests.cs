@@ -11,7 +11,10 @@ public class DefectTests : ApiTest
     [Fact]
     public async Task DefectTypes_AddReadUpdateAndDelete()
     {
-        var first = await NewType(Unique("typeA"));
+        var firstName = Unique("typeA");
+        var (_, added) = await Send(HttpMethod.Post, "type/add", new { dtName = firstName, dtR = 1, dtG = 2, dtB = 3, dtA = 4 });
+        Assert.Contains(firstName, added);
+        var first = Db(db => db.DefectsTypes.Single(t => t.DtName == firstName).DtId);
         var secondName = Unique("typeB");
         var second = await NewType(secondName);
 
@@ -69,6 +72,9 @@ public class DefectTests : ApiTest
         var ids = Db(db => db.DefectsCoordinates.Where(c => c.DcDId == defect).OrderBy(c => c.DcId).Select(c => c.DcId).ToList());
         Assert.Equal(2, ids.Count);
         Assert.Contains(two, (await Send(HttpMethod.Get, "coordinates/get")).Body);
+        var (_, read) = await Send(HttpMethod.Get, $"coordinates/GetByDsId/{ids[1]}");
+        Assert.Equal(two, Json(read).GetProperty("dcCoordinates").GetString());
+        Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Get, "coordinates/GetByDsId/0")).Status);
 
         var moved = Unique("xy");
         var (_, updated) = await Send(HttpMethod.Put, $"coordinates/DefectsCoordinateUpdate/{ids[0]}", new { dcType = "area", dcCoordinates = moved, dcDId = defect });
