@@ -3,8 +3,7 @@ using melneto.Helpers;
 using melneto.Models;
 using Microsoft.EntityFrameworkCore;
 
-// The context types its DateTime columns "datetime": without this, Npgsql writes them as
-// timestamp with time zone and refuses dates whose Kind is Unspecified.
+// The context types its DateTime columns "datetime": without this Npgsql refuses Unspecified dates.
 AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
 
 var builder = WebApplication.CreateBuilder(args);
