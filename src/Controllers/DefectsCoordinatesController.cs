@@ -88,7 +88,7 @@ namespace melneto.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(400, new { exception = e });
+                return StatusCode(400, new { exception = e.Message });
             }
             var defectReport = _context.DefectsCoordinates.ToList();
             if (defectReport is null)

@@ -92,7 +92,7 @@ namespace melneto.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(400, new { exception = e });
+                return StatusCode(400, new { exception = e.Message });
             }
 
             defectsSize = _context.DefectsSizes.ToList();

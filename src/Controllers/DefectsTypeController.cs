@@ -94,7 +94,7 @@ namespace melneto.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(400, new { exception = e });
+                return StatusCode(400, new { exception = e.Message });
             }
             defectsTypes = _context.DefectsTypes.ToList();
             return Ok(defectsTypes);

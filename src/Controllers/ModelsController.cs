@@ -120,7 +120,7 @@ namespace melneto.Controllers
                 }
                 catch (Exception ex)
                 {
-                    return StatusCode(400,new {message = ex});
+                    return StatusCode(400,new {message = ex.Message});
                 }
                 var models = _context.Models.Select(m =>
                             new

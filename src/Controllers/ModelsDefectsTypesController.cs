@@ -61,8 +61,8 @@ namespace melneto.Controllers
             {
                 var modelId = modelo.MdtMpId;
                 var defecto = modelo.MdtDtId;
-                // Errors while looking up or saving give 400 with the exception object. Errors
-                // after this block give 500 with only the message.
+                // Errors while looking up or saving give 400, errors after this block give 500, both
+                // with only the message.
                 try
                 {
                     var modelorow = _context.Models.FirstOrDefault(m => m.MpId == modelId);
@@ -81,7 +81,7 @@ namespace melneto.Controllers
                   
                 }
                 catch (Exception err){
-                    return StatusCode(400, new ResponseData<Exception>(err));
+                    return StatusCode(400, new ResponseError<string>(err.Message));
                 }
                 // This uses the same inner joins as get, but each item carries flat MdtId,
                 // MdtMpId, MdtDtId, MpName and DtName rather than a nested link.

@@ -66,8 +66,8 @@ namespace melneto.Controllers
                 long modelId = modelo.MvfMpId;
                 long variationfamily = modelo.MvfVfId;
 
-                // Only failures while looking up or saving the link become 400. This handler
-                // returns the exception object itself rather than its message.
+                // Only failures while looking up or saving the link become 400, with the exception
+                // message under error.
                 try {
                     var model = _context.Models.FirstOrDefault(m => m.MpId == modelId);
                     var variation_family = _context.VariationFamilies.FirstOrDefault(m => m.VfId == variationfamily);
@@ -88,7 +88,7 @@ namespace melneto.Controllers
                 } catch (Exception e) {
                     return StatusCode(
                             400,
-                            new { error = e }
+                            new { error = e.Message }
                         );
                 }
                 // Returns the whole joined list, not just the new link, in the same shape as get.

@@ -161,7 +161,7 @@ namespace melneto.Controllers
                 }
                 catch (Exception ex)
                 {
-                    return StatusCode(400, new Response<Exception>(ex));
+                    return StatusCode(400, new Response<string>(ex.Message));
                 }
 
                 IQueryable<dynamic> result2 = _context.Products.Where(product => product.PSerialNumber == productSerialN)
@@ -243,13 +243,14 @@ namespace melneto.Controllers
                     _context.SaveChanges();
                 }
 
-                IQueryable<dynamic> results = _context.Models.Join(_context.Users, model => model.MpUId, user => user.UId, (model, user) => new { model, user })
+                IQueryable<dynamic> results = _context.Products.Join(_context.Models, product => product.PMpId, model => model.MpId, (product, model) => new { product, model })
                 .Select(m => new {
-                    model = m.model,
-                    user = new {
-                        UEmail = m.user.UEmail,
-                        UId = m.user.UId,
-                        UName = m.user.UName
+                    product = m.product,
+                    model = new {
+                        MpId = m.model.MpId,
+                        MpName = m.model.MpName,
+                        MpImage = m.model.MpImage,
+                        MpUId = m.model.MpUId
                     }
                 });
 

@@ -87,10 +87,9 @@ namespace melneto.Controllers
                 }
                 catch (Exception e)
                 {
-                    // Errors while looking up or saving answer 400 with the exception object
-                    // itself. Errors while building the list fall to the outer handler and answer
-                    // 500 with only the message.
-                    return StatusCode(400, new Result<Exception>(e));
+                    // Errors while looking up or saving answer 400, errors while building the list
+                    // fall to the outer handler and answer 500, both with only the message.
+                    return StatusCode(400, new Result<string>(e.Message));
                 }
                 // Read after the save so the response includes the new link.
                 var productsVariationFamiliesValues = _context.ProductsVariationFamiliesValues

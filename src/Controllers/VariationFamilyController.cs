@@ -147,7 +147,7 @@ namespace melneto.Controllers
                     {
                         VariationFamiliesValue valNew = new VariationFamiliesValue
                         {
-                            VfvVfId = val.VfvVfId,
+                            VfvVfId = VfId,
                             VfvValue = val.VfvValue
                         };
                         _context.VariationFamiliesValues.Add(valNew);

@@ -64,12 +64,11 @@ namespace melneto.Controllers
 				var VfvValue = vfvalue.VfvValue;
 				var vfvVId = vfvalue.VfvVfId;
               
-				var g = _context.VariationFamiliesValues.ToList();        
 		      try {
                   if (!_context.VariationFamiliesValues.Any(pvf => pvf.VfvValue == VfvValue))
                   {
                      
-	                  if(_context.VariationFamiliesValues.Any(pvf => pvf.VfvVfId == vfvVId)){ 
+	                  if(_context.VariationFamilies.Any(vf => vf.VfId == vfvVId)){ 
 	                  
 	                  VariationFamiliesValue VariationFamiliesValue = new VariationFamiliesValue
 	                  {
@@ -85,8 +84,8 @@ namespace melneto.Controllers
                   
                   }
               }
-              catch (Exception)
-                 {   return Ok(g); }
+              catch (Exception ex)
+                 {   return StatusCode(StatusCodes.Status400BadRequest, new Response<string>(ex.Message)); }
                  return Ok(_context.VariationFamiliesValues.ToList());
 			}
 			catch (Exception ex)

@@ -36,6 +36,8 @@ public class CatalogueTests : ApiTest
 
         await Client.PostAsync("api/model/add", new MultipartFormDataContent { { new StringContent(name.ToUpperInvariant()), "MpName" } });
         Assert.Equal(1, Db(db => db.Models.Count(m => m.MpName.ToLower() == name.ToLower())));
+        var unknownFamily = new MultipartFormDataContent { { new StringContent(Unique("model")), "MpName" }, { new StringContent("0"), "VariationF[0].VfId" } };
+        Assert.Equal(HttpStatusCode.BadRequest, (await Client.PostAsync("api/model/add", unknownFamily)).StatusCode);
 
         Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, $"model/delete/{id}")).Status);
         Assert.Equal(0, Db(db => db.Models.Count(m => m.MpId == id) + db.ModelsDefectsTypes.Count(l => l.MdtMpId == id) + db.ModelsVariationFamilies.Count(l => l.MvfMpId == id)));
@@ -85,6 +87,7 @@ public class CatalogueTests : ApiTest
         var (first, second) = (await NewProduct(serial1, model), await NewProduct(serial2, model));
         var (status, _) = await Send(HttpMethod.Post, "product/add", new { pSerialNumber = serial1.ToLowerInvariant(), pCreationDate = DateTime.Now, pMpId = model });
         Assert.Equal(HttpStatusCode.BadRequest, status);
+        Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "product/add", new { pSerialNumber = Unique("SN"), pCreationDate = DateTime.Now, pMpId = 0 })).Status);
 
         Assert.Contains(serial2, (await Send(HttpMethod.Get, "product/get")).Body);
         var (_, byId) = await Send(HttpMethod.Get, $"product/GetByPId/{first}");
@@ -98,7 +101,10 @@ public class CatalogueTests : ApiTest
         var updated = Db(db => db.Products.Single(p => p.PId == second));
         Assert.Equal((renamed, new DateTime(2025, 5, 6)), (updated.PSerialNumber, updated.PCreationDate));
 
-        Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, $"product/delete/{first}")).Status);
+        var (deleted, remaining) = await Send(HttpMethod.Delete, $"product/delete/{first}");
+        Assert.Equal(HttpStatusCode.OK, deleted);
+        Assert.Contains(renamed, remaining);
+        Assert.DoesNotContain(serial1, remaining);
         Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Get, $"product/GetByPId/{first}")).Status);
     }
 
@@ -135,7 +141,7 @@ public class CatalogueTests : ApiTest
         await Send(HttpMethod.Post, $"family/DefectsSizeUpdate/{family}", new
         {
             vfName = renamed,
-            vfvValue = new object[] { new { vfvId = redId, vfvValue = green }, new { vfvValue = yellow, vfvVfId = family } }
+            vfvValue = new object[] { new { vfvId = redId, vfvValue = green }, new { vfvValue = yellow } }
         });
         Assert.Equal(renamed, Db(db => db.VariationFamilies.Single(f => f.VfId == family).VfName));
         Assert.Equal(new[] { blue, green, yellow }.Order(), Db(db => db.VariationFamiliesValues.Where(v => v.VfvVfId == family).Select(v => v.VfvValue).ToList()).Order());
@@ -160,6 +166,10 @@ public class CatalogueTests : ApiTest
         Assert.Contains(added, (await Send(HttpMethod.Post, "family-value/add", new { vfvValue = added, vfvVfId = family })).Body);
         await Send(HttpMethod.Post, "family-value/add", new { vfvValue = added, vfvVfId = family });
         Assert.Equal(1, Db(db => db.VariationFamiliesValues.Count(v => v.VfvValue == added)));
+        var empty = await NewFamily(Unique("family"));
+        var first = Unique("value");
+        Assert.Contains(first, (await Send(HttpMethod.Post, "family-value/add", new { vfvValue = first, vfvVfId = empty })).Body);
+        Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "family-value/add", new { vfvVfId = family })).Status);
 
         var request = new HttpRequestMessage(HttpMethod.Delete, $"api/family-value/delete/{id}") { Content = JsonContent.Create(new { vfvId = id }) };
         var deleted = await Client.SendAsync(request);

@@ -14,6 +14,7 @@ public class DefectTests : ApiTest
         var firstName = Unique("typeA");
         var (_, added) = await Send(HttpMethod.Post, "type/add", new { dtName = firstName, dtR = 1, dtG = 2, dtB = 3, dtA = 4 });
         Assert.Contains(firstName, added);
+        Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "type/add", new { dtR = 1 })).Status);
         var first = Db(db => db.DefectsTypes.Single(t => t.DtName == firstName).DtId);
         var secondName = Unique("typeB");
         var second = await NewType(secondName);
@@ -42,6 +43,7 @@ public class DefectTests : ApiTest
         Assert.Contains(name, added);
         await Send(HttpMethod.Post, "size/add", new { dsName = name.ToUpperInvariant(), dsPx = 2.5 });
         Assert.Equal(1, Db(db => db.DefectsSizes.Count(s => s.DsName.ToLower() == name.ToLower())));
+        Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "size/add", new { dsPx = 1.0 })).Status);
         var id = Db(db => db.DefectsSizes.Single(s => s.DsName == name).DsId);
         var otherName = Unique("size");
         var other = await NewSize(otherName);
@@ -71,6 +73,7 @@ public class DefectTests : ApiTest
         await Send(HttpMethod.Post, "coordinates/add", new { dcType = "point", dcCoordinates = two, dcDId = defect });
         var ids = Db(db => db.DefectsCoordinates.Where(c => c.DcDId == defect).OrderBy(c => c.DcId).Select(c => c.DcId).ToList());
         Assert.Equal(2, ids.Count);
+        Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "coordinates/add", new { dcType = "point", dcCoordinates = one, dcDId = 0 })).Status);
         Assert.Contains(two, (await Send(HttpMethod.Get, "coordinates/get")).Body);
         var (_, read) = await Send(HttpMethod.Get, $"coordinates/GetByDsId/{ids[1]}");
         Assert.Equal(two, Json(read).GetProperty("dcCoordinates").GetString());
