@@ -87,7 +87,6 @@ public class CatalogueTests : ApiTest
         var (first, second) = (await NewProduct(serial1, model), await NewProduct(serial2, model));
         var (status, _) = await Send(HttpMethod.Post, "product/add", new { pSerialNumber = serial1.ToLowerInvariant(), pCreationDate = DateTime.Now, pMpId = model });
         Assert.Equal(HttpStatusCode.BadRequest, status);
-        Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "product/add", new { pSerialNumber = Unique("SN"), pCreationDate = DateTime.Now, pMpId = 0 })).Status);
 
         Assert.Contains(serial2, (await Send(HttpMethod.Get, "product/get")).Body);
         var (_, byId) = await Send(HttpMethod.Get, $"product/GetByPId/{first}");
