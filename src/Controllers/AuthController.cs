@@ -2,7 +2,6 @@ using melneto.Controllers.RequestData.Login;
 using melneto.Controllers.RequestData.Register;
 using melneto.Helpers;
 using melneto.Models;
-using BCryptager = BCrypt.Net.BCrypt;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System.Linq;
@@ -27,25 +26,16 @@ public class AuthController : Controller
     public IActionResult Register(RegisterRequest dto){
         try
         {
-            var user = new User
-            {
-                UEmail = dto.email,
-                UPassword = BCryptager.HashPassword(dto.password)
-                
-            };
-
-            
             var existUser= _context.Users.FirstOrDefault(u=>u.UEmail == dto.email);
             if(existUser != null){
                 return StatusCode(500,new { message = "EXISTE EL REGISTRO" });
             }
 
-            int hola= 0;
             _context.Users.Add(new User{UName = dto.name, 
             UEmail = dto.email, 
-            UPassword = BCryptager.HashPassword(dto.password),
-            UActive = +0,
-            USalt = BitConverter.GetBytes(hola),
+            UPassword = BCrypt.Net.BCrypt.HashPassword(dto.password),
+            UActive = 0,
+            USalt = BitConverter.GetBytes(0),
             URId = 1
             });
             _context.SaveChanges();
@@ -69,14 +59,11 @@ public class AuthController : Controller
             if (user.UActive==0){
             return BadRequest(new { message  = "Account has not been activated yet"});
             }
-            if(!BCryptager.Verify(dto.password, user.UPassword)){
+            if(!BCrypt.Net.BCrypt.Verify(dto.password, user.UPassword)){
                 return BadRequest(new { message = "Invalid Credentials" });
             }
             
             idUser = user.UId;
-            var usM = user.UEmail;
-            var passwordM = user.UPassword;
-            var ActiveM = user.UActive;
         }
         catch(Exception e)
         {
@@ -96,7 +83,6 @@ public class AuthController : Controller
     public IActionResult User([FromBody] User jwt)
     {
         try{
-            var request = Request;
             var token = _jwtService.Verify(jwt.UToken);
             int userId = int.Parse(token.Issuer);
             var user = _context.Users.FirstOrDefault(u=>u.UId==userId);  
