@@ -33,30 +33,30 @@ namespace melneto.Controllers
                 // product. The three family IDs combine with OR, unlike the other filters: a
                 // defect matches when its product has any value whose family equals any given ID.
                 var defects = _context.Defects
-                    .Where(defectCoord => defectCoord.DInspectionDate >= defectFilters.StartDate && defectCoord.DInspectionDate < defectFilters.EndDate &&
+                    .Where(defect => defect.DInspectionDate >= defectFilters.StartDate && defect.DInspectionDate < defectFilters.EndDate &&
                     
-                    (defectFilters.ModelID == null || defectCoord.DP.PMpId == defectFilters.ModelID ) &&
-                    (defectFilters.ProductID == null || defectFilters.ProductID.Any(PID => PID == defectCoord.DP.PId)) &&
-                    (defectFilters.TypeDefectID == null || defectCoord.DDt.DtId == defectFilters.TypeDefectID) &&
-                    (defectFilters.SizeDefectID == null || defectCoord.DDs.DsId == defectFilters.SizeDefectID) &&
+                    (defectFilters.ModelID == null || defect.DP.PMpId == defectFilters.ModelID ) &&
+                    (defectFilters.ProductID == null || defectFilters.ProductID.Any(PID => PID == defect.DP.PId)) &&
+                    (defectFilters.TypeDefectID == null || defect.DDt.DtId == defectFilters.TypeDefectID) &&
+                    (defectFilters.SizeDefectID == null || defect.DDs.DsId == defectFilters.SizeDefectID) &&
                     
                     (defectFilters.VariableFamiliyID1 == null && defectFilters.VariableFamiliyID2 == null && defectFilters.VariableFamiliyID3 == null ||
-                        defectCoord.DP.ProductsVariationFamiliesValues.Any(familyGroup => familyGroup.PvfvVfv.VfvVf != null && familyGroup.PvfvVfv.VfvVf.VfId == defectFilters.VariableFamiliyID1 ) ||
-                        defectCoord.DP.ProductsVariationFamiliesValues.Any(familyGroup => familyGroup.PvfvVfv.VfvVf != null && familyGroup.PvfvVfv.VfvVf.VfId == defectFilters.VariableFamiliyID2 ) ||
-                        defectCoord.DP.ProductsVariationFamiliesValues.Any(familyGroup => familyGroup.PvfvVfv.VfvVf != null && familyGroup.PvfvVfv.VfvVf.VfId == defectFilters.VariableFamiliyID3 )) );
+                        defect.DP.ProductsVariationFamiliesValues.Any(familyGroup => familyGroup.PvfvVfv.VfvVf != null && familyGroup.PvfvVfv.VfvVf.VfId == defectFilters.VariableFamiliyID1 ) ||
+                        defect.DP.ProductsVariationFamiliesValues.Any(familyGroup => familyGroup.PvfvVfv.VfvVf != null && familyGroup.PvfvVfv.VfvVf.VfId == defectFilters.VariableFamiliyID2 ) ||
+                        defect.DP.ProductsVariationFamiliesValues.Any(familyGroup => familyGroup.PvfvVfv.VfvVf != null && familyGroup.PvfvVfv.VfvVf.VfId == defectFilters.VariableFamiliyID3 )) );
 
                 // The query runs only at ToList, so the filtering and this projection with its
                 // nested coordinates are translated together.
-                var defectsWithCoordinates = defects.Select(filteredDefects => new
+                var defectsWithCoordinates = defects.Select(defect => new
                 {
-                    filteredDefects.DId,
-                    filteredDefects.DInspectionDate,
-                    filteredDefects.DComment,
-                    filteredDefects.DDtId,
-                    filteredDefects.DDsId,
-                    filteredDefects.DUId,
-                    filteredDefects.DPId,
-                    DefectCoordinates = filteredDefects.DefectsCoordinates.Select(coordinates => new
+                    defect.DId,
+                    defect.DInspectionDate,
+                    defect.DComment,
+                    defect.DDtId,
+                    defect.DDsId,
+                    defect.DUId,
+                    defect.DPId,
+                    DefectCoordinates = defect.DefectsCoordinates.Select(coordinates => new
                         {
                             coordinates.DcType,
                             coordinates.DcCoordinates
@@ -72,7 +72,7 @@ namespace melneto.Controllers
                     return NotFound("No matching defects has been found");
                 }
 
-                return StatusCode(200, new { Result = defectsWithCoordinates.ToList() });
+                return StatusCode(200, new { Result = defectsWithCoordinates });
             }
             catch (Exception ex)
             {
@@ -99,25 +99,25 @@ namespace melneto.Controllers
         }
 
         private long GetDefectSizeId( int defectSize){
-            var defect = _context.DefectsSizes.FirstOrDefault(ds => ds.DsId == defectSize);
-            if (defect == null)
+            var size = _context.DefectsSizes.FirstOrDefault(ds => ds.DsId == defectSize);
+            if (size == null)
             {
                 return 0;
             }
             
             
 
-            return defect.DsId;
+            return size.DsId;
 
         }
         private long GetDefectProductId( int productId){
-            var defect = _context.Products.FirstOrDefault(p => p.PId == productId);
-            if (defect == null)
+            var product = _context.Products.FirstOrDefault(p => p.PId == productId);
+            if (product == null)
             {
                 return 0;
             }
 
-            return defect.PId;
+            return product.PId;
 
         }
 

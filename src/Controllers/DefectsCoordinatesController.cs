@@ -24,7 +24,6 @@ namespace melneto.Controllers
         [HttpGet]
         public IActionResult get()
         {
-            var defectByType = new List<DefectsType>();
             try
             {
                 var defectCoordinate = _context.DefectsCoordinates.ToList();
@@ -50,7 +49,6 @@ namespace melneto.Controllers
         {
             try
             {
-                var defectCoordinate = new List<DefectsCoordinate>();
                 var defectCoordinateByDcId = _context.DefectsCoordinates.Where(dc => dc.DcId == DcId).FirstOrDefault();
                 if (defectCoordinateByDcId is null)
                 {
@@ -110,13 +108,13 @@ namespace melneto.Controllers
             var DcType = defectCoordinate.DcType;
             var DcCoordinates = defectCoordinate.DcCoordinates;
             var DcDId = defectCoordinate.DcDId;
-            var defectsCordinate = _context.DefectsCoordinates.Where(dc => dc.DcId == DcId).FirstOrDefault();
+            var defectsCoordinate = _context.DefectsCoordinates.Where(dc => dc.DcId == DcId).FirstOrDefault();
 
-            if (defectsCordinate != null)
+            if (defectsCoordinate != null)
             {
-                defectsCordinate.DcType = DcType;
-                defectsCordinate.DcCoordinates = DcCoordinates;
-                defectsCordinate.DcDId = DcDId;
+                defectsCoordinate.DcType = DcType;
+                defectsCoordinate.DcCoordinates = DcCoordinates;
+                defectsCoordinate.DcDId = DcDId;
                 _context.SaveChanges();
             }
             else

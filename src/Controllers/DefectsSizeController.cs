@@ -28,16 +28,16 @@ namespace melneto.Controllers
         [HttpGet]
         public IActionResult get()
         {
-            var defectsType = new List<DefectsSize>();
+            var defectsSizes = new List<DefectsSize>();
             try
             {
-                defectsType = _context.DefectsSizes.ToList();
+                defectsSizes = _context.DefectsSizes.ToList();
             }
             catch (Exception e)
             {
                 return StatusCode(500, new { error = e.Message });
             }
-            return Ok(defectsType);
+            return Ok(defectsSizes);
         }
 
         /// <summary>
@@ -50,7 +50,6 @@ namespace melneto.Controllers
         {
             try
             {
-                var defectSize = new List<DefectsSize>();
                 var ds = _context.DefectsSizes.Where(ds => ds.DsId == DsId).FirstOrDefault();
                 if (ds is null)
                 {
@@ -77,7 +76,6 @@ namespace melneto.Controllers
             {
                 var sizeName = defectSize.DsName;
                 var sizePx = defectSize.DsPx;
-                defectsSize = new List<DefectsSize>();
                 var size = _context.DefectsSizes.Where(ds => ds.DsName == sizeName).FirstOrDefault();
                 if (size is null)
                 {
@@ -140,14 +138,13 @@ namespace melneto.Controllers
         {
             try
             {
-                var defectsSizes = new List<DefectsSize>();
                 var defectsSize = _context.DefectsSizes.Where(ds => ds.DsId == DsId).FirstOrDefault();
                 if (defectsSize != null)
                 {
                     _context.DefectsSizes.Remove(defectsSize);
                     _context.SaveChanges();
                 }
-                defectsSizes = _context.DefectsSizes.ToList();
+                var defectsSizes = _context.DefectsSizes.ToList();
                 return StatusCode(200, new { defectsSizes = defectsSizes });
 
             }

@@ -45,7 +45,7 @@ namespace melneto.Controllers
         {
             try
             {
-                var defectsType = _context.DefectsTypes.Where(ds => ds.DtId == DtId).FirstOrDefault();
+                var defectsType = _context.DefectsTypes.Where(dt => dt.DtId == DtId).FirstOrDefault();
                 Console.WriteLine(defectsType);
                 if (defectsType is null)
                 {
@@ -76,7 +76,6 @@ namespace melneto.Controllers
                 var b = defectsType.DtB;
                 var a = defectsType.DtA;
 
-                defectsTypes = new List<DefectsType>();
                 var defect = _context.DefectsTypes.Where(dt => dt.DtName == typeName).FirstOrDefault();
                 if (defect is null)
                 {
@@ -116,22 +115,22 @@ namespace melneto.Controllers
             var DtB = defectsType.DtB;
             var DtA = defectsType.DtA;
 
-            // Find the ds (Defects Type) to update with DtId.
-            var ds = _context.DefectsTypes.Where(dt => dt.DtId == DtId).FirstOrDefault();
+            // Find the dt (Defects Type) to update with DtId.
+            var dt = _context.DefectsTypes.Where(dt => dt.DtId == DtId).FirstOrDefault();
 
-            // If there is an ds, update the required fields, and then save it in the database.
-            if (ds != null )
+            // If there is a dt, update the required fields, and then save it in the database.
+            if (dt != null )
             { 
-                ds.DtName = DtName;
-                ds.DtR = DtR;
-                ds.DtG = DtG;
-                ds.DtB = DtB;
-                ds.DtA = DtA;
+                dt.DtName = DtName;
+                dt.DtR = DtR;
+                dt.DtG = DtG;
+                dt.DtB = DtB;
+                dt.DtA = DtA;
                 _context.SaveChanges();
             }
 
-            var dsList = _context.DefectsTypes.ToList();
-            return Ok(dsList);
+            var dtList = _context.DefectsTypes.ToList();
+            return Ok(dtList);
         }
 
         /// <summary>
@@ -144,7 +143,6 @@ namespace melneto.Controllers
         {
             try
             {
-                var defectsTypes = new List<DefectsType>();
                 var defectsType = _context.DefectsTypes.Where(dt => dt.DtId == DtId).FirstOrDefault();
                 if (defectsType is not null)
                 {
@@ -152,7 +150,7 @@ namespace melneto.Controllers
                     _context.SaveChanges();
                 }
 
-                defectsTypes = _context.DefectsTypes.ToList();
+                var defectsTypes = _context.DefectsTypes.ToList();
                 return StatusCode(200, new { defectsTypes = defectsTypes });
             }
             catch (Exception e)
