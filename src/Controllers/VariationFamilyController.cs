@@ -27,8 +27,7 @@ namespace melneto.Controllers
         {
             try
             {
-                var v = _context.VariationFamilies;
-                var families = v.Select(c => new
+                var families = _context.VariationFamilies.Select(c => new
                 {
                     VariationFamily = c,
                     Values = _context.VariationFamilies.Join(_context.VariationFamiliesValues, vf => c.VfId, vaf => vaf.VfvVfId,
@@ -48,8 +47,7 @@ namespace melneto.Controllers
         {
             try
             {
-                var v = _context.VariationFamilies.Where(v => v.VfId == VfId);
-                var families = v.Select(c => new
+                var families = _context.VariationFamilies.Where(v => v.VfId == VfId).Select(c => new
                 {
                     VariationFamily = c,
                     Values = _context.VariationFamilies.Join(_context.VariationFamiliesValues, vf => c.VfId, vaf => vaf.VfvVfId,
@@ -75,10 +73,10 @@ namespace melneto.Controllers
             try
             {
                 string vfamilyName = vfamily.VfName;
-                List<string> families = vfamily.VfvValue;
+                List<string> values = vfamily.VfvValue;
 
-                VariationFamily vfamilyy = _context.VariationFamilies.FirstOrDefault(vf => vf.VfName == vfamilyName);
-                if (vfamilyy == null)
+                VariationFamily existingFamily = _context.VariationFamilies.FirstOrDefault(vf => vf.VfName == vfamilyName);
+                if (existingFamily == null)
                 {
                     VariationFamily fam = new VariationFamily()
                     {
@@ -90,28 +88,27 @@ namespace melneto.Controllers
                     _context.SaveChanges();
 
                     var record = _context.VariationFamilies.Where(t => t.VfName == vfamilyName).OrderByDescending(t => t.VfId).FirstOrDefault();
-                    foreach (var f in families)
+                    foreach (var value in values)
                     {
-                        VariationFamiliesValue var = new VariationFamiliesValue()
+                        VariationFamiliesValue newValue = new VariationFamiliesValue()
                         {
-                            VfvValue = f,
+                            VfvValue = value,
                             VfvVfId = record.VfId
                         };
 
-                        _context.VariationFamiliesValues.Add(var);
+                        _context.VariationFamiliesValues.Add(newValue);
                         _context.SaveChanges();
                     }
                 }
                 
-                var v = _context.VariationFamilies;
-                var families2 = v.Select(c => new
+                var families = _context.VariationFamilies.Select(c => new
                 {
                     VariationFamily = new { c.VfId, c.VfName },
                     Values = _context.VariationFamilies.Join(_context.VariationFamiliesValues, vf => c.VfId, vaf => vaf.VfvVfId,
                         (vf, vaf) => new { vf, vaf }).Select(tx => new { tx.vaf.VfvId, tx.vaf.VfvValue }).Distinct().ToList()
                 }).ToList();
 
-                return StatusCode(200, new { data = families2 });
+                return StatusCode(200, new { data = families });
             }
             catch (Exception e)
             {
@@ -122,24 +119,24 @@ namespace melneto.Controllers
         [HttpPost("{VfId}")]
         public IActionResult DefectsSizeUpdate(long VfId, [FromBody] VariationFamilyPutRequest vfamily)
         {
-            String vfamilyName = vfamily.VfName;
-            List<VariationFamiliesValue> families = vfamily.VfvValue;
+            string vfamilyName = vfamily.VfName;
+            List<VariationFamiliesValue> values = vfamily.VfvValue;
 
-            var dsize = _context.VariationFamilies.FirstOrDefault(ds => ds.VfId == VfId);
-            if (dsize != null)
+            var family = _context.VariationFamilies.FirstOrDefault(vf => vf.VfId == VfId);
+            if (family != null)
             {
-                dsize.VfName = vfamilyName;
-                dsize.VfType = "";
+                family.VfName = vfamilyName;
+                family.VfType = "";
                 _context.SaveChanges();
 
-                foreach (var val in families)
+                foreach (var val in values)
                 {
                     if (val.VfvId != null)
                     {
-                        var dsval = _context.VariationFamiliesValues.FirstOrDefault(d => d.VfvId == val.VfvId);
-                        if (dsval != null)
+                        var storedValue = _context.VariationFamiliesValues.FirstOrDefault(vfv => vfv.VfvId == val.VfvId);
+                        if (storedValue != null)
                         {
-                            dsval.VfvValue = val.VfvValue;
+                            storedValue.VfvValue = val.VfvValue;
                             _context.SaveChanges();
                         }
                     }
@@ -156,15 +153,14 @@ namespace melneto.Controllers
                     
                 }
                 
-                var v = _context.VariationFamilies;
-                var families2 = v.Select(c => new
+                var families = _context.VariationFamilies.Select(c => new
                 {
                     VariationFamily = new { c.VfId, c.VfName },
                     Values = _context.VariationFamilies.Join(_context.VariationFamiliesValues, vf => c.VfId, vaf => vaf.VfvVfId,
                         (vf, vaf) => new { vf, vaf }).Select(tx => new { tx.vaf.VfvId, tx.vaf.VfvValue }).Distinct().ToList()
                 }).ToList();
 
-                return StatusCode(200, new { data = families2 });
+                return StatusCode(200, new { data = families });
             }
 
             return NotFound();
@@ -184,15 +180,14 @@ namespace melneto.Controllers
                 
                 try
                 {
-                    var v = _context.VariationFamilies;
-                    var families2 = v.Select(c => new
+                    var families = _context.VariationFamilies.Select(c => new
                     {
                         VariationFamily = c,
                         Values = _context.VariationFamilies.Join(_context.VariationFamiliesValues, vf => c.VfId, vaf => vaf.VfvVfId,
                             (vf, vaf) => new { vf, vaf }).Where(tx => c.VfId == tx.vaf.VfvVfId).Select(tx => new { tx.vaf.VfvId, tx.vaf.VfvValue }).Distinct().ToList()
                     }).ToList();
 
-                    return StatusCode(200, new { data = families2 });
+                    return StatusCode(200, new { data = families });
                 }
                 catch (Exception e)
                 {

@@ -25,9 +25,9 @@ namespace melneto.Controllers
 		{
 			try
 			{
-				var d = _context.VariationFamiliesValues.ToList();
+				var values = _context.VariationFamiliesValues.ToList();
 
-				return Ok(d);
+				return Ok(values);
 			}
 			catch (Exception ex)
 			{
@@ -42,13 +42,12 @@ namespace melneto.Controllers
 		{
 			try {
 
-               var vfi = new List<VariationFamily>();
-               var d = _context.VariationFamiliesValues.FirstOrDefault(ds => ds.VfvId == VfvId);
+               var value = _context.VariationFamiliesValues.FirstOrDefault(vfv => vfv.VfvId == VfvId);
 
-               if(d == null)
+               if(value == null)
                    return NotFound($"The Variation Family Value with ID {VfvId} has not been found.");
 
-               return StatusCode(StatusCodes.Status200OK, new Response<VariationFamiliesValue>(d));
+               return StatusCode(StatusCodes.Status200OK, new Response<VariationFamiliesValue>(value));
 			}
 			catch (Exception ex)
 			{
@@ -62,22 +61,22 @@ namespace melneto.Controllers
 			try
 			{
 				var VfvValue = vfvalue.VfvValue;
-				var vfvVId = vfvalue.VfvVfId;
+				var vfvVfId = vfvalue.VfvVfId;
               
 		      try {
-                  if (!_context.VariationFamiliesValues.Any(pvf => pvf.VfvValue == VfvValue))
+                  if (!_context.VariationFamiliesValues.Any(vfv => vfv.VfvValue == VfvValue))
                   {
                      
-	                  if(_context.VariationFamilies.Any(vf => vf.VfId == vfvVId)){ 
+	                  if(_context.VariationFamilies.Any(vf => vf.VfId == vfvVfId)){ 
 	                  
-	                  VariationFamiliesValue VariationFamiliesValue = new VariationFamiliesValue
+	                  VariationFamiliesValue newValue = new VariationFamiliesValue
 	                  {
 	                     
-	                     VfvVfId = vfvVId,
+	                     VfvVfId = vfvVfId,
 	                     VfvValue = VfvValue,
 	                    
 	                  };
-	                  _context.VariationFamiliesValues.Add(VariationFamiliesValue);
+	                  _context.VariationFamiliesValues.Add(newValue);
 	                  _context.SaveChanges();
                    }
                    
@@ -102,20 +101,19 @@ namespace melneto.Controllers
 			try
 			{
 				var vfvalueId = vfvalue.VfvId;                
-                var var = _context.VariationFamiliesValues;
                
                
-                  var pvf = var.FirstOrDefault(v => v.VfvId == vfvalueId);
+                  var storedValue = _context.VariationFamiliesValues.FirstOrDefault(v => v.VfvId == vfvalueId);
 
-                  if (pvf != null)
+                  if (storedValue != null)
                   {
-                      _context.VariationFamiliesValues.Remove(pvf);
+                      _context.VariationFamiliesValues.Remove(storedValue);
                       _context.SaveChanges();
                   }
 
 
-                  var g = var.OrderBy(v => v.VfvVfId).ToList();
-                  return StatusCode(StatusCodes.Status200OK, new Response<List<VariationFamiliesValue>>(g));
+                  var values = _context.VariationFamiliesValues.OrderBy(v => v.VfvVfId).ToList();
+                  return StatusCode(StatusCodes.Status200OK, new Response<List<VariationFamiliesValue>>(values));
                
             }
 			catch (Exception ex)
