@@ -76,13 +76,13 @@ namespace melneto.Controllers
                     // with the current list. No check for an already existing pair is made here.
                     if (model != null && variation_family != null)
                     {
-                        var aux = new ModelsVariationFamily
+                        var link = new ModelsVariationFamily
                         {
                             MvfMpId = modelId,
                             MvfVfId = variationfamily
                         };
 
-                        _context.ModelsVariationFamilies.Add(aux);
+                        _context.ModelsVariationFamilies.Add(link);
                         _context.SaveChanges();
                     } 
                 } catch (Exception e) {

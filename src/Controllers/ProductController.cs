@@ -140,7 +140,7 @@ namespace melneto.Controllers
             try
             {
                 string productSerialN = product.PSerialNumber;
-                DateTime nw = Convert.ToDateTime(product.PCreationDate);
+                DateTime creationDate = Convert.ToDateTime(product.PCreationDate);
                 long productMPID = Convert.ToInt64(product.PMpId);
 
                 try
@@ -150,7 +150,7 @@ namespace melneto.Controllers
 
                     if (result == null)
                     {
-                        Product newProduct = new Product() { PSerialNumber = productSerialN, PCreationDate = nw, PMpId = productMPID, PMp = findModel};
+                        Product newProduct = new Product() { PSerialNumber = productSerialN, PCreationDate = creationDate, PMpId = productMPID, PMp = findModel};
                         _context.Products.Add(newProduct);
                         _context.SaveChanges();
                     }
@@ -164,14 +164,14 @@ namespace melneto.Controllers
                     return StatusCode(400, new Response<string>(ex.Message));
                 }
 
-                IQueryable<dynamic> result2 = _context.Products.Where(product => product.PSerialNumber == productSerialN)
+                IQueryable<dynamic> products = _context.Products.Where(product => product.PSerialNumber == productSerialN)
                 .Select(product => new { 
                     ProductId = product.PId, 
                     ProductSerial = product.PSerialNumber, 
                     ProductCreationDate = product.PCreationDate 
                 });
 
-                return StatusCode(200, new VELRANOResponse<List<dynamic>>(result2.ToList())); 
+                return StatusCode(200, new VELRANOResponse<List<dynamic>>(products.ToList())); 
 
             }
             catch (Exception e)
