@@ -86,15 +86,15 @@ namespace melneto.Controllers
         /// below follow the same pattern.
         /// </summary>
         private long GetDefectTypeId( int defectType){
-            var defect = _context.DefectsTypes.FirstOrDefault(dt => dt.DtId == defectType);
-            if (defect == null)
+            var type = _context.DefectsTypes.FirstOrDefault(dt => dt.DtId == defectType);
+            if (type == null)
             {
                 return 0;
             }
             
             
 
-            return defect.DtId;
+            return type.DtId;
 
         }
 

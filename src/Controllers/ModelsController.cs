@@ -66,8 +66,8 @@ namespace melneto.Controllers
                 var modelDT = modelo.DefectT;
                 try
                 {
-                    var verifier = _context.Models.FirstOrDefault(m => m.MpName == modelName);
-                    if (verifier == null)
+                    var existingModel = _context.Models.FirstOrDefault(m => m.MpName == modelName);
+                    if (existingModel == null)
                     {
                         byte[]? imageBytes = null;
                         if (modelImage != null)
